@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Telerik.WinControls.Enumerations;
 using Telerik.WinControls.UI.Data;
@@ -27,14 +28,6 @@ namespace Telerik.WinControls
 
   public static class RadMessageBox
   {
-    static readonly DialogResult[][] buttonSets =
-    {
-      new[] { DialogResult.OK }, new[] { DialogResult.OK, DialogResult.Cancel },
-      new[] { DialogResult.Abort, DialogResult.Retry, DialogResult.Ignore },
-      new[] { DialogResult.Yes, DialogResult.No, DialogResult.Cancel },
-      new[] { DialogResult.Yes, DialogResult.No }, new[] { DialogResult.Retry, DialogResult.Cancel }
-    };
-
     public static string ThemeName { get; private set; }
 
     public static void SetThemeName(string themeName)
@@ -55,13 +48,14 @@ namespace Telerik.WinControls
         return (DialogResult)ownerControl.Invoke(new Func<DialogResult>(() => Show(owner, text, caption, buttons, icon, defaultButton)));
       }
 
-      using (var box = new Form { Text = caption, FormBorderStyle = FormBorderStyle.FixedDialog, AutoSize = true, StartPosition = FormStartPosition.CenterParent })
+      using (var box = new Form { Text = caption, FormBorderStyle = FormBorderStyle.FixedDialog, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, StartPosition = FormStartPosition.CenterParent })
       {
         var panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true };
         panel.Controls.Add(new Label { Text = text, AutoSize = true });
-        foreach (DialogResult result in buttonSets[(int)buttons])
+        // The buttons' names stand in the name of the MessageBoxButtons value: OKCancel, YesNo...
+        foreach (Match name in Regex.Matches(buttons.ToString(), "OK|[A-Z][a-z]+"))
         {
-          panel.Controls.Add(new Button { Text = result.ToString(), DialogResult = result });
+          panel.Controls.Add(new Button { Text = name.Value, DialogResult = (DialogResult)Enum.Parse(typeof(DialogResult), name.Value) });
         }
 
         box.AcceptButton = (Button)panel.Controls[1 + (int)defaultButton / 256];

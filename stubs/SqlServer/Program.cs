@@ -98,6 +98,7 @@ namespace SqlServer
     static void Serve(TcpClient client)
     {
       using (client)
+      try
       {
         Stream stream = client.GetStream();
         var reader = new BinaryReader(stream);
@@ -180,6 +181,9 @@ namespace SqlServer
             stream.Write(response, offset, size);
           }
         }
+      }
+      catch (IOException)
+      {
       }
     }
 

@@ -203,7 +203,11 @@ namespace GeoHasher.Tests
           Assert.Equal("GeoHashing Complete!", window.Message());
           Assert.Equal(new[] { "1|Skagen|u4pruydqqvj8", "2|Eiffel Tower|u09tunquc9zh" }, Read("select * from [MGeoZoomPoints]"));
           Assert.Equal(new[] { "7|Central Park|dr72hbnymm19" }, Read("select * from [MGeoZoomAreas]"));
-          Assert.Equal(new[] { "PK_MGeoZoomAreas" }, Read("select constraint_name from information_schema.table_constraints where table_name = 'MGeoZoomAreas'"));
+          foreach (string table in new[] { "MGeoZoomPoints", "MGeoZoomAreas" })
+          {
+            Assert.Equal(new[] { "PK_" + table }, Read("select constraint_name from information_schema.table_constraints where table_name = '" + table + "'"));
+          }
+
           Assert.Equal(new[] { "1|Main Street" }, Read("select * from [Streets]"));
         }
       }
