@@ -189,7 +189,8 @@ namespace GeoHasher.Tests
       }
     }
 
-    // The second run drops the first run's column, default, spatial index and key.
+    // The second run drops the first run's column, default, spatial index and key. The geohashes were worked out
+    // apart from the code under test; Skagen's begins with its published one.
     [Fact]
     public void GeoHashWritesEachFeaturesGeohash()
     {
