@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
@@ -45,29 +44,33 @@ namespace GeoHasher.Tests
     }
   }
 
-  // RadForm1 as Program.Main starts it, each time on the same thread: Mono's Windows Forms keep to their first.
+  // RadForm1 as Program.Main starts it, always on one thread, the first to run Windows Forms: Mono's forms post
+  // their work there. The loop of a closed RadForm1 may go on, so each start is posted to whatever loop runs.
   public sealed class Window : IDisposable
   {
-    static readonly BlockingCollection<Action> starts = new BlockingCollection<Action>();
+    static readonly SynchronizationContext windowsForms = Start();
     readonly Form form;
 
-    static Window()
+    static SynchronizationContext Start()
     {
+      SynchronizationContext context = null;
       var thread = new Thread(() =>
       {
-        foreach (Action start in starts.GetConsumingEnumerable())
+        context = new WindowsFormsSynchronizationContext();
+        while (true)
         {
-          start();
+          Application.Run();
         }
       });
       thread.IsBackground = true;
       thread.SetApartmentState(ApartmentState.STA);
       thread.Start();
+      return Wait(() => context);
     }
 
     public Window()
     {
-      starts.Add(() => typeof(RadForm1).Assembly.EntryPoint.Invoke(null, null));
+      windowsForms.Post(state => typeof(RadForm1).Assembly.EntryPoint.Invoke(null, null), null);
       form = Wait(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.IsHandleCreated));
       On(() => form.Visible);
     }
@@ -121,9 +124,10 @@ namespace GeoHasher.Tests
     {
       return Wait(() => On(() =>
       {
-        Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form);
+        Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form && f.Visible);
+        string text = box?.Controls[0].Controls[0].Text;
         box?.Close();
-        return box?.Controls[0].Controls[0].Text;
+        return text;
       }));
     }
 
