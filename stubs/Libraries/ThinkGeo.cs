@@ -67,18 +67,19 @@ namespace ThinkGeo.MapSuite.Core
         return bytes;
       };
       Func<uint> readCount = () => BitConverter.ToUInt32(read(4), 0);
+      Action readPoint = () => points.Add(new PointShape(BitConverter.ToDouble(read(8), 0), BitConverter.ToDouble(read(8), 0)));
       Action readPoints = () =>
       {
         for (uint i = readCount(); i > 0; i--)
         {
-          points.Add(new PointShape(BitConverter.ToDouble(read(8), 0), BitConverter.ToDouble(read(8), 0)));
+          readPoint();
         }
       };
 
       uint type = readCount();
       if (type == 1)
       {
-        points.Add(new PointShape(BitConverter.ToDouble(read(8), 0), BitConverter.ToDouble(read(8), 0)));
+        readPoint();
       }
       else if (type == 2)
       {
