@@ -86,8 +86,7 @@ namespace GeoHasher
         {
           if (systemDbs.IndexOf("|" + dbList[i].Name + "|") == -1)
           {
-            string dbName = dbList[i].Name;
-            valueList.Add(dbName);
+            valueList.Add(dbList[i].Name);
           }
 
         }
@@ -164,90 +163,88 @@ namespace GeoHasher
       try
       {
         List<string> tableList = new List<string>();
-        SqlConnection connectionString = dbc.OpenConnection(serverDropDown.Text, databasesDropDown.Text);
+        SqlConnection connection = dbc.OpenConnection(serverDropDown.Text, databasesDropDown.Text);
         string sqlText = "select name from sys.tables where name like 'MGeoZoom%'";
-        SqlCommand myCommand2 = new SqlCommand(sqlText, connectionString);
-        DataTable drp = dbc.GetDataTable(myCommand2);
-        if (drp.Rows.Count > 0)
+        SqlCommand tablesCommand = new SqlCommand(sqlText, connection);
+        DataTable tables = dbc.GetDataTable(tablesCommand);
+        if (tables.Rows.Count > 0)
         {
-          for (int i = 0; i < drp.Rows.Count; i++)
+          for (int i = 0; i < tables.Rows.Count; i++)
           {
-            DataRow dr = drp.Rows[i];
-            string tableC = dr["Name"].ToString();
-            tableList.Add(tableC);
+            DataRow dr = tables.Rows[i];
+            tableList.Add(dr["Name"].ToString());
           }
         }
 
         for (int i = 0; i < tableList.Count; i++)
         {
-          string tableName = tableList[i].ToString();
+          string tableName = tableList[i];
           sqlText = string.Format("SELECT c.NAME FROM sys.columns c JOIN sys.tables t ON c.object_id = t.object_id WHERE  c.NAME = 'geohash' AND t.NAME = '{0}'", QuoteString(tableName));
-          string hasGeoHash = Convert.ToString(dbc.ExecuteScalar(sqlText, connectionString));
+          string hasGeoHash = Convert.ToString(dbc.ExecuteScalar(sqlText, connection));
           if (hasGeoHash != "")
           {
             sqlText = string.Format("select dc.name from sys.default_constraints dc join sys.tables t on t.object_id = dc.parent_object_id where t.name = '{0}'", QuoteString(tableName));
-            string constraintName = Convert.ToString(dbc.ExecuteScalar(sqlText, connectionString));
-            if (constraintName != "")
+            string defaultName = Convert.ToString(dbc.ExecuteScalar(sqlText, connection));
+            if (defaultName != "")
             {
-              sqlText = string.Format("alter table {0} drop constraint {1}", QuoteName(tableName), QuoteName(constraintName));
-              dbc.ActionSQL(sqlText, connectionString);
+              sqlText = string.Format("alter table {0} drop constraint {1}", QuoteName(tableName), QuoteName(defaultName));
+              dbc.ActionSQL(sqlText, connection);
             }
 
             sqlText = string.Format("select name from sys.indexes where object_id in (select object_id from sys.tables where name = '{0}') and type_desc = 'SPATIAL'", QuoteString(tableName));
-            string indexName = Convert.ToString(dbc.ExecuteScalar(sqlText, connectionString));
-            if (indexName != "")
+            string oldIndexName = Convert.ToString(dbc.ExecuteScalar(sqlText, connection));
+            if (oldIndexName != "")
             {
-              sqlText = string.Format("drop index {0} on {1}", QuoteName(indexName), QuoteName(tableName));
-              dbc.ActionSQL(sqlText, connectionString);
+              sqlText = string.Format("drop index {0} on {1}", QuoteName(oldIndexName), QuoteName(tableName));
+              dbc.ActionSQL(sqlText, connection);
             }
 
             sqlText = string.Format("select constraint_name from information_schema.table_constraints where table_name = '{0}'", QuoteString(tableName));
-            string constraintName2 = Convert.ToString(dbc.ExecuteScalar(sqlText, connectionString));
-            if (constraintName2 != "")
+            string oldKeyName = Convert.ToString(dbc.ExecuteScalar(sqlText, connection));
+            if (oldKeyName != "")
             {
-              sqlText = string.Format("alter table {0} drop constraint {1}", QuoteName(tableName), QuoteName(constraintName2));
-              dbc.ActionSQL(sqlText, connectionString);
+              sqlText = string.Format("alter table {0} drop constraint {1}", QuoteName(tableName), QuoteName(oldKeyName));
+              dbc.ActionSQL(sqlText, connection);
             }
 
 
 
             sqlText = string.Format("alter table {0} drop column geohash", QuoteName(tableName));
-            dbc.ActionSQL(sqlText, connectionString);
+            dbc.ActionSQL(sqlText, connection);
           }
 
           sqlText = string.Format("alter table {0} add GeoHash NVARCHAR(12) NOT NULL DEFAULT(1)", QuoteName(tableName));
-          dbc.ActionSQL(sqlText, connectionString);
+          dbc.ActionSQL(sqlText, connection);
 
           sqlText = string.Format("select name from sys.indexes where object_id in (select object_id from sys.tables where name = '{0}') and type_desc = 'SPATIAL'", QuoteString(tableName));
-          string indexName2 = Convert.ToString(dbc.ExecuteScalar(sqlText, connectionString));
-          if (indexName2 != "")
+          string indexName = Convert.ToString(dbc.ExecuteScalar(sqlText, connection));
+          if (indexName != "")
           {
-            sqlText = string.Format("drop index {0} on {1}", QuoteName(indexName2), QuoteName(tableName));
-            dbc.ActionSQL(sqlText, connectionString);
+            sqlText = string.Format("drop index {0} on {1}", QuoteName(indexName), QuoteName(tableName));
+            dbc.ActionSQL(sqlText, connection);
           }
 
           sqlText = string.Format("select constraint_name from information_schema.table_constraints where table_name = '{0}'", QuoteString(tableName));
-          string constraintName3 = Convert.ToString(dbc.ExecuteScalar(sqlText, connectionString));
-          if (constraintName3 != "")
+          string keyName = Convert.ToString(dbc.ExecuteScalar(sqlText, connection));
+          if (keyName != "")
           {
-            sqlText = string.Format("alter table {0} drop constraint {1}", QuoteName(tableName), QuoteName(constraintName3));
-            dbc.ActionSQL(sqlText, connectionString);
+            sqlText = string.Format("alter table {0} drop constraint {1}", QuoteName(tableName), QuoteName(keyName));
+            dbc.ActionSQL(sqlText, connection);
           }
 
           sqlText = String.Format("ALTER TABLE {0} ADD CONSTRAINT {1} PRIMARY KEY CLUSTERED (GeoHash,ID) WITH( STATISTICS_NORECOMPUTE = OFF, IGNORE_DUP_KEY = OFF, ALLOW_ROW_LOCKS = ON, ALLOW_PAGE_LOCKS = ON) ON [PRIMARY]", QuoteName(tableName), QuoteName("PK_" + tableName));
-          dbc.ActionSQL(sqlText, connectionString);
+          dbc.ActionSQL(sqlText, connection);
 
           sqlText = String.Format("EXEC spCreateSpatialIndex '{0}'", QuoteString(tableName));
 
-          dbc.ActionSQL(sqlText, connectionString);
+          dbc.ActionSQL(sqlText, connection);
         }
 
         for (int i = 0; i < tableList.Count; i++)
         {
-          string tableName = tableList[i].ToString();
+          string tableName = tableList[i];
           string idColumnName = "ID";
-          string connectionString1 = connectionString.ConnectionString;
-          var sqlServerFeatureSource = new MsSql2008FeatureSource(connectionString1, tableName, idColumnName);
+          var sqlServerFeatureSource = new MsSql2008FeatureSource(connection.ConnectionString, tableName, idColumnName);
           sqlServerFeatureSource.Open();
           Collection<Feature> allFeatures = sqlServerFeatureSource.GetAllFeatures(ReturningColumnsType.AllColumns);
           foreach (Feature feature in allFeatures)
@@ -261,14 +258,14 @@ namespace GeoHasher
             string hash = Geohash.ConvertToGeohash(baseShape.GetCenterPoint().Y, baseShape.GetCenterPoint().X, 12);
 
             sqlText = string.Format("UPDATE {0} SET GeoHash = '{1}' WHERE ID = '{2}'", QuoteName(tableName), QuoteString(hash), QuoteString(feature.ColumnValues["ID"].ToString()));
-            dbc.ActionSQL(sqlText, connectionString);
+            dbc.ActionSQL(sqlText, connection);
           }
 
           sqlServerFeatureSource.Close();
         }
 
 
-        connectionString.Close();
+        connection.Close();
       }
       catch (Exception ex)
       {
