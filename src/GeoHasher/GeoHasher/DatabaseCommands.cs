@@ -29,9 +29,9 @@ namespace GeoHasher
       try
       {
         SqlDataAdapter da = new SqlDataAdapter(cmd);
-        DataTable ds = new DataTable();
-        da.Fill(ds);
-        return ds;
+        DataTable dataTable = new DataTable();
+        da.Fill(dataTable);
+        return dataTable;
       }
       catch (Exception ex)
       {
@@ -39,12 +39,12 @@ namespace GeoHasher
       }
     }
 
-    public void ActionSQL(string sqlText, SqlConnection connectionString)
+    public void ActionSQL(string sqlText, SqlConnection connection)
     {
       try
       {
         SqlCommand cmd = new SqlCommand(sqlText);
-        cmd.Connection = connectionString;
+        cmd.Connection = connection;
         cmd.CommandTimeout = 0;
         cmd.ExecuteNonQuery();
       }
@@ -55,15 +55,13 @@ namespace GeoHasher
 
     }
 
-    public object ExecuteScalar(string sqlText, SqlConnection connectionString)
+    public object ExecuteScalar(string sqlText, SqlConnection connection)
     {
       try
       {
-        object returnValue;
         SqlCommand cmd = new SqlCommand(sqlText);
-        cmd.Connection = connectionString;
-        returnValue = cmd.ExecuteScalar();
-        return returnValue;
+        cmd.Connection = connection;
+        return cmd.ExecuteScalar();
       }
       catch (Exception ex)
       {
