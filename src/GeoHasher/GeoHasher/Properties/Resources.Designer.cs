@@ -24,7 +24,7 @@ namespace GeoHasher.Properties
     {
       get
       {
-        if(object.Equals((object) Resources.resourceMan, (object) null))
+        if(object.Equals(Resources.resourceMan, null))
         {
           ResourceManager temp = new ResourceManager("GeoHasher.Properties.Resources", typeof (Resources).Assembly);
           Resources.resourceMan = temp;
